@@ -17,6 +17,8 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Threading;
+using Microsoft.Win32;
 
 namespace ShadderV10
 {
@@ -73,14 +75,7 @@ namespace ShadderV10
                     RedirectStandardError = true,
                     CreateNoWindow = true
                 };
-                // NO_COLOR keeps colour escape codes out of the output, so the regular expressions
-                // below see plain text.
-                psi.EnvironmentVariables["NO_COLOR"] = "1";
-                psi.EnvironmentVariables["LARP_LOG"] = "info";
-                psi.EnvironmentVariables["LARP_CACHE_DIR"] = _cfg.CacheDir;
-                psi.EnvironmentVariables["LARP_SHADER_REPLACE"] = Path.Combine(_engineDir, "shader-replace");
-                psi.EnvironmentVariables["LARP_GAME_DIR"] = Path.GetDirectoryName(_cfg.GameExe);
-                psi.EnvironmentVariables["LARP_FMA_SPLIT"] = _cfg.FmaSplit ? "1" : "0";
+                SetEngineEnvironment(psi);
 
                 var proc = Process.Start(psi);
                 // Process.Start can return null without throwing, and in that case the overlay is
@@ -220,6 +215,21 @@ namespace ShadderV10
             _prepOverlay.Visibility = Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// The environment that every engine run over the game reads, pre-warm and play alike.
+        /// </summary>
+        private void SetEngineEnvironment(ProcessStartInfo psi)
+        {
+            // NO_COLOR keeps colour escape codes out of the output, so RunShaderPrep's regular
+            // expressions see plain text.
+            psi.EnvironmentVariables["NO_COLOR"] = "1";
+            psi.EnvironmentVariables["LARP_LOG"] = "info";
+            psi.EnvironmentVariables["LARP_CACHE_DIR"] = _cfg.CacheDir;
+            psi.EnvironmentVariables["LARP_SHADER_REPLACE"] = Path.Combine(_engineDir, "shader-replace");
+            psi.EnvironmentVariables["LARP_GAME_DIR"] = Path.GetDirectoryName(_cfg.GameExe);
+            psi.EnvironmentVariables["LARP_FMA_SPLIT"] = _cfg.FmaSplit ? "1" : "0";
+        }
+
         private void ImportSavesFromFolder()
         {
             // The file dialog works as a folder picker: with the name and file checks off, the
@@ -274,6 +284,103 @@ namespace ShadderV10
                 {
                     Toast("Import error: " + ex.Message);
                 }
+            }
+        }
+
+        #endregion
+
+        #region Game Launch
+
+        /// <summary>
+        /// Plays through the engine, one game at a time. The engine reads every other setting from
+        /// the settings file, which each edit saves at once, so only paths and the extra switches
+        /// travel in its environment. Exited comes on a worker thread, so the session is recorded
+        /// and the ready state restored through the Dispatcher.
+        /// </summary>
+        private void LaunchGame()
+        {
+            if (_gameProc != null) return;
+            if (!File.Exists(_engineExe) || !File.Exists(_cfg.GameExe))
+            {
+                MessageBox.Show("Select game_scarlett_master.exe first.", "SHADDER v10", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                return;
+            }
+
+            try
+            {
+                Directory.CreateDirectory(_cfg.DataDir);
+                Directory.CreateDirectory(_cfg.CacheDir);
+                Directory.CreateDirectory(_cfg.LogDir);
+                // The name fits the shadder-v10-*.log pattern that the telemetry page looks for.
+                string logPath = Path.Combine(_cfg.LogDir, "shadder-v10-" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".log");
+
+                var psi = new ProcessStartInfo
+                {
+                    FileName = _engineExe,
+                    Arguments = "play \"" + _cfg.GameExe + "\"" + (_cfg.SkipIntro ? " -skipToIIS" : ""),
+                    WorkingDirectory = _engineDir,
+                    UseShellExecute = false,
+                    CreateNoWindow = true
+                };
+                SetEngineEnvironment(psi);
+                psi.EnvironmentVariables["LARP_CONFIG"] = _configPath;
+                psi.EnvironmentVariables["LARP_DATA_DIR"] = _cfg.DataDir;
+                psi.EnvironmentVariables["LARP_LOG_FILE"] = logPath;
+                // Each space-separated KEY=VAL pair of the extra switches becomes a variable of
+                // its own, so "A=1 B=x=y" gives A as 1 and B as x=y.
+                foreach (string sw in _cfg.ExtraSwitches.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int eq = sw.IndexOf('=');
+                    if (eq > 0) psi.EnvironmentVariables[sw.Substring(0, eq)] = sw.Substring(eq + 1);
+                }
+
+                var proc = Process.Start(psi);
+                if (proc == null) return;
+                _gameProc = proc;
+                _gameStartUtc = DateTime.UtcNow;
+                proc.Exited += (s, ev) =>
+                {
+                    double seconds = (DateTime.UtcNow - _gameStartUtc).TotalSeconds;
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        _gameProc = null;
+                        RecordSessionHistory(logPath, seconds);
+                        RefreshTelemetryUI();
+                        _playBtn.Visibility = Visibility.Visible;
+                        _stopBtn.Visibility = Visibility.Collapsed;
+                        if (_cfg.AutoMinimize && WindowState == WindowState.Minimized) WindowState = WindowState.Normal;
+                        TickStatus();
+                    }));
+                };
+                proc.EnableRaisingEvents = true;
+                // The process may already be gone, and then its priority can't be set.
+                if (_cfg.AboveNormalPriority) { try { proc.PriorityClass = ProcessPriorityClass.AboveNormal; } catch { } }
+
+                _playBtn.Visibility = Visibility.Collapsed;
+                _stopBtn.Visibility = Visibility.Visible;
+                if (_cfg.AutoMinimize) WindowState = WindowState.Minimized;
+                TickStatus();
+            }
+            catch (Exception ex)
+            {
+                Toast("Launch failed: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Ends the engine and whatever it started, the game among them; the Exited handler does
+        /// the rest. Nothing happens when no game runs.
+        /// </summary>
+        private void StopGame()
+        {
+            if (_gameProc == null) return;
+            try
+            {
+                Process.Start(new ProcessStartInfo("taskkill", "/PID " + _gameProc.Id + " /T /F") { UseShellExecute = false, CreateNoWindow = true });
+            }
+            catch (Exception ex)
+            {
+                Toast("Stop failed: " + ex.Message);
             }
         }
 
@@ -464,6 +571,73 @@ namespace ShadderV10
 
         #endregion
 
+        #region GPU Tools
+
+        /// <summary>
+        /// Windows keeps one GPU choice per program, named by its full path, under the current
+        /// user's UserGpuPreferences key; "GpuPreference=2;" asks for high performance. Written for
+        /// the launcher and for the game when one is set.
+        /// </summary>
+        private void EnsureHighPerformanceGpuPreference()
+        {
+            try
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\DirectX\UserGpuPreferences"))
+                {
+                    key.SetValue(Process.GetCurrentProcess().MainModule.FileName, "GpuPreference=2;");
+                    if (!string.IsNullOrWhiteSpace(_cfg.GameExe)) key.SetValue(_cfg.GameExe, "GpuPreference=2;");
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// The driver profile is the engine's to change: it runs hidden with the size in MB, and
+        /// its exit code, which comes on a worker thread, decides the toast.
+        /// </summary>
+        private void ApplyNvidiaShaderHeap()
+        {
+            if (!HardwareInfo.Current.IsNvidia)
+            {
+                Toast("The shader heap is an NVIDIA driver setting, and this GPU is " + HardwareInfo.Current.GpuShortName + ".");
+                return;
+            }
+            if (!File.Exists(_engineExe))
+            {
+                MessageBox.Show("Select game_scarlett_master.exe first.", "SHADDER v10", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                return;
+            }
+            _cfg.NvHeapPrompted = true;
+            _cfg.Save(_configPath);
+
+            try
+            {
+                var proc = Process.Start(new ProcessStartInfo
+                {
+                    FileName = _engineExe,
+                    Arguments = "nv-shader-heap 1024",
+                    WorkingDirectory = _engineDir,
+                    UseShellExecute = false,
+                    CreateNoWindow = true
+                });
+                if (proc == null) return;
+                proc.Exited += (s, ev) =>
+                {
+                    int code = -1;
+                    try { code = proc.ExitCode; } catch { }
+                    Dispatcher.BeginInvoke(new Action(() =>
+                        Toast(code == 0 ? "NVIDIA 1 GB shader heap applied." : "Shader heap fix failed with exit code " + code + ".")));
+                };
+                proc.EnableRaisingEvents = true;
+            }
+            catch (Exception ex)
+            {
+                Toast("Shader heap fix failed: " + ex.Message);
+            }
+        }
+
+        #endregion
+
         #region Visual Toast & Window Events
 
         private void OpenFolder(string path)
@@ -499,6 +673,25 @@ namespace ShadderV10
             TickStatus();
         }
 
+        /// <summary>
+        /// Runs every second: the pre-warm's elapsed time while one runs, the free memory, and
+        /// the running or ready state on the home bar and in the sidebar.
+        /// </summary>
+        private void TickStatus()
+        {
+            if (_prepProc != null)
+                _prepElapsedText.Text = "Elapsed " + (DateTime.UtcNow - _prepStartUtc).ToString(@"hh\:mm\:ss");
+            _barRamSub.Text = HardwareInfo.Current.AvailRamGb + " GB Available";
+
+            bool running = _gameProc != null;
+            Brush dot = running ? B("#FF2E93") : B("#4ADE80");
+            _barStatusDot.Fill = dot;
+            _sidebarStatusDot.Fill = dot;
+            _barStatusTitle.Text = running ? "Game Running" : "Runtime Ready";
+            _barStatusSub.Text = running ? "Session " + (DateTime.UtcNow - _gameStartUtc).ToString(@"hh\:mm\:ss") : "v10.0";
+            _sidebarVersionText.Text = running ? "v10.0  •  Playing" : "v10.0";
+        }
+
         private void OnClosed(object s, System.ComponentModel.CancelEventArgs e)
         {
             // Saves the settings, then kills a still-running pre-warm child so it does not outlive
@@ -510,6 +703,23 @@ namespace ShadderV10
         private void OnCheckShaderHeapClick(object s, RoutedEventArgs e)
         {
             CheckNvidiaShaderHeapOnceAsync();
+        }
+
+        /// <summary>
+        /// Asks once, on an NVIDIA GPU, whether to apply the 1 GB shader heap; either answer is
+        /// remembered in the settings, so the question never comes back. It waits until the
+        /// window has painted before asking.
+        /// </summary>
+        private async void CheckNvidiaShaderHeapOnceAsync()
+        {
+            if (_cfg.NvHeapPrompted || !HardwareInfo.Current.IsNvidia) return;
+            await Dispatcher.Yield(DispatcherPriority.ApplicationIdle);
+            MessageBoxResult answer = MessageBox.Show(this,
+                "Apply the NVIDIA 1 GB shader heap to your driver profile for smoother pipeline caching?\n\nYou can apply it later from Tools & Paths.",
+                "SHADDER v10", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            _cfg.NvHeapPrompted = true;
+            _cfg.Save(_configPath);
+            if (answer == MessageBoxResult.Yes) ApplyNvidiaShaderHeap();
         }
         #endregion
     }

@@ -5,9 +5,16 @@
  * content area draws, bottom to top, the hero image, two gradient shades, a collapsible backdrop,
  * the page host, the drag bar with window buttons, and the hidden notification banner.
  * BuildPrepOverlay keeps its title, bar, texts and four step rows in fields, and SetPrepStepState
- * later repaints those rows from one active index.
+ * later repaints those rows from one active index. The constructor is where everything starts: it
+ * loads the settings, finds the engine and the artwork beside the executable, builds the shell and
+ * starts the status timer. B, AccentGrad and VecIcon turn colour codes and path data into the
+ * brushes and icons that every builder uses.
  */
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -24,6 +31,103 @@ namespace ShadderV10
 {
     public sealed partial class MainWindow : Window
     {
+        // ----- settings, engine and artwork -----
+        private readonly ShadderConfig _cfg;
+        private readonly string _configPath;
+        private readonly string _engineDir;
+        private readonly string _engineExe;
+        private readonly List<ImageSource> _artworkImages = new List<ImageSource>();
+
+        // ----- shell, navigation and settings rows -----
+        private readonly Dictionary<string, UIElement> _pages = new Dictionary<string, UIElement>();
+        private readonly Dictionary<string, Border> _navItems = new Dictionary<string, Border>();
+        private readonly Dictionary<string, TextBlock> _navLabels = new Dictionary<string, TextBlock>();
+        private string _activePage;
+        private readonly Dictionary<string, Border> _presetCards = new Dictionary<string, Border>();
+        private readonly List<Action> _syncActions = new List<Action>();
+        private Image _heroBg;
+        private Border _subpageBackdrop;
+        private ContentControl _pageHost;
+        private Border _toastBanner;
+        private TextBlock _toastText;
+
+        // ----- shader pre-warm overlay and its engine run -----
+        private Grid _prepOverlay;
+        private TextBlock _prepTitle, _prepSubtitle, _prepPctText, _prepCountText, _prepElapsedText;
+        private Border _prepBarTrack, _prepBarFill;
+        private Button _prepCancelBtn;
+        private readonly Border[] _prepStepRows = new Border[4];
+        private readonly Ellipse[] _prepStepDots = new Ellipse[4];
+        private readonly TextBlock[] _prepStepStatus = new TextBlock[4];
+        private Process _prepProc;
+        // Read by the output handler on a worker thread.
+        private volatile bool _prepBalanced;
+        private DateTime _prepStartUtc;
+
+        // ----- sidebar, home page, status bar and the running game -----
+        private Ellipse _sidebarStatusDot;
+        private TextBlock _sidebarVersionText;
+        private TextBlock _heroProfileBadge;
+        private Button _playBtn, _stopBtn;
+        private StackPanel _thumbStripHost;
+        private int _thumbScrollOffset;
+        private Ellipse _barStatusDot;
+        private TextBlock _barStatusTitle, _barStatusSub, _barRamSub;
+        private Process _gameProc;
+        private DateTime _gameStartUtc;
+
+        // ----- engine health and telemetry pages -----
+        private WrapPanel _healthPanel;
+        private TextBlock _telAvgFps, _telP95Ms, _telPeakVram, _telDuration, _telRawSummary;
+        private StackPanel _sessionHistoryHost;
+
+        /// <summary>
+        /// Creates the settings and then loads the file beside the executable over them, in the
+        /// order ShadderConfig needs; fills the artwork list before BuildShell, whose overlay reads
+        /// it; and hooks the status timer, Closing and Loaded last, once every field they touch
+        /// exists.
+        /// </summary>
+        public MainWindow()
+        {
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            _cfg = new ShadderConfig();
+            _configPath = System.IO.Path.Combine(baseDir, "shadder-v10.ini");
+            _cfg.Load(_configPath);
+            _engineDir = System.IO.Path.Combine(baseDir, "engine");
+            _engineExe = System.IO.Path.Combine(_engineDir, "shadder-engine.exe");
+
+            // The artwork folder's images in name order.
+            string artDir = System.IO.Path.Combine(baseDir, "artwork");
+            if (Directory.Exists(artDir))
+            {
+                foreach (string file in Directory.GetFiles(artDir).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+                {
+                    string ext = System.IO.Path.GetExtension(file).ToLowerInvariant();
+                    if (ext == ".png" || ext == ".jpg" || ext == ".jpeg") _artworkImages.Add(LoadImageFile(file));
+                }
+            }
+
+            // Borderless and transparent, so only BuildShell's rounded root border shows. The
+            // width leaves the pages about 1040 units beside the 238-unit sidebar.
+            Title = "SHADDER v10";
+            Width = 1280; Height = 800;
+            MinWidth = 1100; MinHeight = 700;
+            WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            WindowStyle = System.Windows.WindowStyle.None;
+            AllowsTransparency = true;
+            Background = System.Windows.Media.Brushes.Transparent;
+
+            BuildShell();
+            SelectArtwork(_cfg.SelectedArtwork, false);
+            SelectPage("home");
+
+            System.Windows.Threading.DispatcherTimer statusTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+            statusTimer.Tick += OnStatusTimerTick;
+            statusTimer.Start();
+            Closing += OnClosed;
+            Loaded += OnCheckShaderHeapClick;
+        }
+
         /// <summary>
         /// Replaces the window's Content with a new tree, so it must run before any code touches
         /// _heroBg, _pageHost, _toastBanner, _prepOverlay or _pages. All of those fields are
@@ -542,6 +646,74 @@ namespace ShadderV10
             dp.Children.Add(nav);
             bd.Child = dp;
             return bd;
+        }
+
+        // Icon path data. The art is not part of the sources, so each is a blank placeholder: a
+        // lone point that draws nothing in the icon's box.
+        private const string ICO_BLANK = "M0,0";
+        private const string ICO_HOME = ICO_BLANK, ICO_SLIDERS = ICO_BLANK, ICO_DISPLAY = ICO_BLANK, ICO_LAYERS = ICO_BLANK,
+            ICO_SUN = ICO_BLANK, ICO_CPU = ICO_BLANK, ICO_CHART = ICO_BLANK, ICO_FOLDER = ICO_BLANK, ICO_PLAY = ICO_BLANK,
+            ICO_STOP = ICO_BLANK, ICO_RAM = ICO_BLANK, ICO_WIN = ICO_BLANK, ICO_SPARK = ICO_BLANK;
+
+        /// <summary>
+        /// A frozen solid brush from "#RRGGBB" or "#AARRGGBB".
+        /// </summary>
+        private static Brush B(string hex)
+        {
+            SolidColorBrush brush = new SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(hex));
+            brush.Freeze();
+            return brush;
+        }
+
+        /// <summary>
+        /// The accent fill of the primary button and the pre-warm bar: magenta into violet, left
+        /// to right.
+        /// </summary>
+        private static Brush AccentGrad()
+        {
+            LinearGradientBrush brush = new LinearGradientBrush(System.Windows.Media.Color.FromRgb(0xFF, 0x2E, 0x93), System.Windows.Media.Color.FromRgb(0xE8, 0x55, 0xF7), 0);
+            brush.Freeze();
+            return brush;
+        }
+
+        /// <summary>
+        /// Draws path data scaled into a size-by-size box, outlined in the colour or, with fill,
+        /// filled with it.
+        /// </summary>
+        private static UIElement VecIcon(string pathData, string colorHex, double size, double strokeThickness, bool fill)
+        {
+            Brush color = B(colorHex);
+            return new System.Windows.Shapes.Path
+            {
+                Data = Geometry.Parse(pathData),
+                Width = size, Height = size, Stretch = System.Windows.Media.Stretch.Uniform,
+                Stroke = fill ? null : color, StrokeThickness = fill ? 0 : strokeThickness,
+                StrokeLineJoin = PenLineJoin.Round, StrokeStartLineCap = PenLineCap.Round, StrokeEndLineCap = PenLineCap.Round,
+                Fill = fill ? color : null
+            };
+        }
+
+        /// <summary>
+        /// The logo file beside the executable, or null when there is none.
+        /// </summary>
+        private static BitmapImage LoadLogoImage()
+        {
+            string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.png");
+            return File.Exists(path) ? LoadImageFile(path) : null;
+        }
+
+        /// <summary>
+        /// Reads the whole image at once, so the file is not held open, and freezes it.
+        /// </summary>
+        private static BitmapImage LoadImageFile(string path)
+        {
+            BitmapImage img = new BitmapImage();
+            img.BeginInit();
+            img.CacheOption = BitmapCacheOption.OnLoad;
+            img.UriSource = new Uri(path, UriKind.Absolute);
+            img.EndInit();
+            img.Freeze();
+            return img;
         }
     }
 }
