@@ -320,6 +320,44 @@ namespace ShadderV10
         }
 
         /// <summary>
+        /// The "PillSwitch" style that MakeToggleRow looks up: a rounded track whose knob slides
+        /// to the right, and whose track takes the accent fill, while the box is checked.
+        /// </summary>
+        private static Style MakePillSwitchStyle()
+        {
+            FrameworkElementFactory track = new FrameworkElementFactory(typeof(Border));
+            track.Name = "track";
+            track.SetValue(FrameworkElement.WidthProperty, 42.0);
+            track.SetValue(FrameworkElement.HeightProperty, 22.0);
+            track.SetValue(Border.CornerRadiusProperty, new CornerRadius(11));
+            track.SetValue(Border.BackgroundProperty, B("#2A2140"));
+            track.SetValue(Border.BorderBrushProperty, B("#4A3C6A"));
+            track.SetValue(Border.BorderThicknessProperty, new Thickness(1));
+            FrameworkElementFactory knob = new FrameworkElementFactory(typeof(System.Windows.Shapes.Ellipse));
+            knob.Name = "knob";
+            knob.SetValue(FrameworkElement.WidthProperty, 16.0);
+            knob.SetValue(FrameworkElement.HeightProperty, 16.0);
+            knob.SetValue(FrameworkElement.MarginProperty, new Thickness(2, 0, 2, 0));
+            knob.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Left);
+            knob.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            knob.SetValue(System.Windows.Shapes.Shape.FillProperty, B("#B8B0CF"));
+            track.AppendChild(knob);
+
+            ControlTemplate template = new ControlTemplate(typeof(CheckBox)) { VisualTree = track };
+            Trigger on = new Trigger { Property = ToggleButton.IsCheckedProperty, Value = true };
+            on.Setters.Add(new Setter(Border.BackgroundProperty, AccentGrad(), "track"));
+            on.Setters.Add(new Setter(Border.BorderBrushProperty, B("#FF2E93"), "track"));
+            on.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Right, "knob"));
+            on.Setters.Add(new Setter(System.Windows.Shapes.Shape.FillProperty, Brushes.White, "knob"));
+            template.Triggers.Add(on);
+
+            Style style = new Style(typeof(CheckBox));
+            style.Setters.Add(new Setter(Control.TemplateProperty, template));
+            style.Setters.Add(new Setter(FrameworkElement.CursorProperty, Cursors.Hand));
+            return style;
+        }
+
+        /// <summary>
         /// Reruns every registered row sync in the order the rows were built, then updates the
         /// summary once rather than per row.
         /// </summary>

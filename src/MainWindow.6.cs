@@ -7,6 +7,10 @@
  * for the last frame-rate, pacing and card-memory lines. RecordSessionHistory appends those
  * figures as one tab-separated row to sessions.tsv, which RefreshTelemetryUI reads back newest
  * first to build the history cards, and Toast gives brief feedback for all of these paths.
+ * LaunchGame plays through the engine with the same environment as the pre-warm and records the
+ * session when the engine exits; TickStatus keeps the status texts current every second. The GPU
+ * tools pin the launcher and the game to the high-performance GPU in the registry and have the
+ * engine set the NVIDIA shader heap, which the window offers once at start.
  */
 using System;
 using System.Diagnostics;
@@ -599,7 +603,7 @@ namespace ShadderV10
         {
             if (!HardwareInfo.Current.IsNvidia)
             {
-                Toast("The shader heap is an NVIDIA driver setting, and this GPU is " + HardwareInfo.Current.GpuShortName + ".");
+                Toast("No NVIDIA GPU found: the shader heap is an NVIDIA driver setting.");
                 return;
             }
             if (!File.Exists(_engineExe))

@@ -117,6 +117,8 @@ namespace ShadderV10
             AllowsTransparency = true;
             Background = System.Windows.Media.Brushes.Transparent;
 
+            // MakeToggleRow finds its switch style among the window's resources.
+            Resources["PillSwitch"] = MakePillSwitchStyle();
             BuildShell();
             SelectArtwork(_cfg.SelectedArtwork, false);
             SelectPage("home");
