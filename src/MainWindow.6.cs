@@ -2,8 +2,9 @@
  * Runs the engine's shader pre-warm as a hidden child process, shows its progress in an overlay,
  * copies save folders into the data folder and builds the telemetry panel. RunShaderPrep reads
  * every stdout and stderr line for done/total counts and posts the updates to the UI thread
- * through the Dispatcher. Its Exited handler clears _prepProc, the field that CancelShaderPrep and
- * OnClosed check before killing a run that is still alive. ParseLogStats scans the end of a log
+ * through the Dispatcher. Its Exited handler releases the process and, while the field still
+ * holds that run, clears _prepProc, the field that CancelShaderPrep and OnClosed check before
+ * killing a run that is still alive. ParseLogStats scans the end of a log
  * for the last frame-rate, pacing and card-memory lines. RecordSessionHistory appends those
  * figures as one tab-separated row to sessions.tsv, which RefreshTelemetryUI reads back newest
  * first to build the history cards, and Toast gives brief feedback for all of these paths.
@@ -157,16 +158,20 @@ namespace ShadderV10
                 proc.Exited += (s, ev) =>
                 {
                     int code = 0;
-                    // If reading ExitCode throws, code stays 0 and the run is shown as successful
-                    // below.
-                    try { code = proc.ExitCode; } catch { }
+                    // WaitForExit lets the last output lines through before the process is
+                    // released below. If reading ExitCode throws, code stays 0 and the run is
+                    // shown as successful below.
+                    try { proc.WaitForExit(); code = proc.ExitCode; } catch { }
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        proc.Dispose();
+                        // A run that was cancelled, or that a newer run has replaced, leaves the
+                        // field and the overlay to that newer run.
+                        if (_prepProc != proc) return;
                         // Clearing the field here lets a new run start, and it stops Cancel or
                         // window close from trying to kill a process that has already ended.
                         _prepProc = null;
-                        // After a cancel the overlay is already collapsed, so the result is not
-                        // shown.
+                        // Once the overlay has been collapsed, the result is not shown.
                         if (_prepOverlay.Visibility != Visibility.Visible) return;
 
                         // Exit code 0 fills the bar to the full track width and jumps to step 4,
@@ -205,8 +210,8 @@ namespace ShadderV10
 
         /// <summary>
         /// Kill is tried only on a live process, and its errors are swallowed because the process
-        /// may exit between the check and the call. The overlay is hidden in every case, which
-        /// makes a pending Exited callback skip its result display.
+        /// may exit between the check and the call. The field is cleared and the overlay hidden in
+        /// every case, which makes a pending Exited callback skip its result display.
         /// </summary>
         private void CancelShaderPrep()
         {
@@ -348,6 +353,7 @@ namespace ShadderV10
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
                         _gameProc = null;
+                        proc.Dispose();
                         RecordSessionHistory(logPath, seconds);
                         RefreshTelemetryUI();
                         _playBtn.Visibility = Visibility.Visible;
@@ -629,6 +635,7 @@ namespace ShadderV10
                 {
                     int code = -1;
                     try { code = proc.ExitCode; } catch { }
+                    proc.Dispose();
                     Dispatcher.BeginInvoke(new Action(() =>
                         Toast(code == 0 ? "NVIDIA 1 GB shader heap applied." : "Shader heap fix failed with exit code " + code + ".")));
                 };
