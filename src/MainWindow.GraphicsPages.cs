@@ -15,7 +15,7 @@ using System.Windows.Controls;
 namespace ShadderV10 {
 public sealed partial class MainWindow : Window {
 
-    // ── Page builders, continued ─────────────────────────────────────
+    // ── Page builders ───────────────────────────────────────────────
 
     UIElement BuildDisplayPage() {
         // p starts unassigned and is filled through MakeSubPage's out parameter. Every card on
