@@ -3,9 +3,9 @@
  * copies save folders into the data folder and builds the telemetry panel. RunShaderPrep reads
  * every stdout and stderr line for done/total counts and posts the updates to the UI thread
  * through the Dispatcher. Its Exited handler releases the process and, while the field still
- * holds that run, clears _prepProc, the field that CancelShaderPrep and OnClosed check before
- * killing a run that is still alive. ParseLogStats scans the end of a log
- * for the last frame-rate, pacing and card-memory lines. RecordSessionHistory appends those
+ * holds that run, clears _prepProc, the field that CancelShaderPrep and OnWindowClosing check
+ * before killing a run that is still alive. ParseLogStats scans the end of a log for the last
+ * frame-rate, pacing and card-memory lines. RecordSessionHistory appends those
  * figures as one tab-separated row to sessions.tsv, which RefreshTelemetryUI reads back newest
  * first to build the history cards, and Toast gives brief feedback for all of these paths.
  * LaunchGame plays through the engine with the same environment as the pre-warm and records the
@@ -703,7 +703,7 @@ namespace ShadderV10
             _sidebarVersionText.Text = running ? "v10.0  •  Playing" : "v10.0";
         }
 
-        private void OnClosed(object s, System.ComponentModel.CancelEventArgs e)
+        private void OnWindowClosing(object s, System.ComponentModel.CancelEventArgs e)
         {
             // Saves the settings, then kills a still-running pre-warm child so it does not outlive
             // the launcher.
@@ -711,7 +711,7 @@ namespace ShadderV10
             try { if (_prepProc != null && !_prepProc.HasExited) _prepProc.Kill(); } catch { }
         }
 
-        private void OnCheckShaderHeapClick(object s, RoutedEventArgs e)
+        private void OnWindowLoaded(object s, RoutedEventArgs e)
         {
             CheckNvidiaShaderHeapOnceAsync();
         }

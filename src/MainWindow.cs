@@ -126,8 +126,8 @@ namespace ShadderV10
             System.Windows.Threading.DispatcherTimer statusTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
             statusTimer.Tick += OnStatusTimerTick;
             statusTimer.Start();
-            Closing += OnClosed;
-            Loaded += OnCheckShaderHeapClick;
+            Closing += OnWindowClosing;
+            Loaded += OnWindowLoaded;
         }
 
         /// <summary>
@@ -186,9 +186,9 @@ namespace ShadderV10
             };
             wrap.Children.Add(heroOverlay);
 
-            // Despite its name this shade runs vertically: clear above the top quarter, alpha 178
-            // at 72% down, and alpha 244 at the bottom edge.
-            Border rightShade = new Border
+            // A vertical shade, darkest at the bottom: clear above the top quarter, alpha 178 at
+            // 72% down, and alpha 244 at the bottom edge.
+            Border bottomShade = new Border
             {
                 IsHitTestVisible = false,
                 Background = new LinearGradientBrush
@@ -201,7 +201,7 @@ namespace ShadderV10
                     }
                 }
             };
-            wrap.Children.Add(rightShade);
+            wrap.Children.Add(bottomShade);
 
             // Starts collapsed; it sits above both shades but below _pageHost, so showing it dims
             // the artwork while page content still draws on top.
