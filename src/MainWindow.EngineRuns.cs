@@ -134,7 +134,7 @@ namespace ShadderV10
                     {
                         // The value is clamped to 0..100 in case done exceeds total, so 40/200
                         // gives 20 and 250/200 gives 100.
-                        double pct = Math.Min(100, Math.Max(0, (double)done * 100.0 / total));
+                        double pct = Math.Min(100, Math.Max(0, done * 100.0 / total));
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
                             // ActualWidth can be zero before layout, so the code falls back to

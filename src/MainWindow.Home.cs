@@ -204,7 +204,7 @@ namespace ShadderV10
                     BorderBrush = sel ? B("#FF2E93") : B("#55FFFFFF"),
                     ClipToBounds = true,
                     Cursor = Cursors.Hand,
-                    Effect = sel ? (System.Windows.Media.Effects.Effect)new System.Windows.Media.Effects.DropShadowEffect
+                    Effect = sel ? new System.Windows.Media.Effects.DropShadowEffect
                     {
                         Color = Color.FromRgb(0xFF, 0x2E, 0x93),
                         BlurRadius = 18, ShadowDepth = 0, Opacity = 0.7
